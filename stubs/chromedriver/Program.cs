@@ -16,6 +16,14 @@ free.Start ();
 var innerPort = ((IPEndPoint) free.LocalEndpoint).Port;
 free.Stop ();
 
+var client = new HttpClient { BaseAddress = new Uri ("http://127.0.0.1:" + innerPort), Timeout = Timeout.InfiniteTimeSpan };
+var builder = WebApplication.CreateSlimBuilder ();
+builder.Logging.ClearProviders ();
+var app = builder.Build ();
+app.Run (Pass);
+app.Urls.Add ("http://localhost:" + port);
+app.Start ();
+
 var debian = Process.Start (new ProcessStartInfo ("/usr/bin/chromedriver", "--port=" + innerPort) {
 	RedirectStandardOutput = true, RedirectStandardError = true });
 debian.BeginOutputReadLine ();
@@ -28,21 +36,15 @@ new Thread (() => {
 	End ();
 }) { IsBackground = true }.Start ();
 
-var client = new HttpClient { BaseAddress = new Uri ("http://127.0.0.1:" + innerPort), Timeout = Timeout.InfiniteTimeSpan };
-var listener = new HttpListener ();
-listener.Prefixes.Add ("http://localhost:" + port + "/");
-listener.Start ();
-while (true) {
-	var context = listener.GetContext ();
-	_ = Task.Run (() => Pass (context));
-}
+app.WaitForShutdown ();
+End ();
 
-async Task Pass(HttpListenerContext context)
+async Task Pass(HttpContext context)
 {
-	var path = context.Request.Url.PathAndQuery;
-	var request = new HttpRequestMessage (new HttpMethod (context.Request.HttpMethod), path);
-	if (context.Request.HasEntityBody) {
-		var body = await new StreamReader (context.Request.InputStream).ReadToEndAsync ();
+	var path = context.Request.Path + context.Request.QueryString;
+	var request = new HttpRequestMessage (new HttpMethod (context.Request.Method), path);
+	var body = await new StreamReader (context.Request.Body).ReadToEndAsync ();
+	if (body.Length > 0) {
 		var json = JsonNode.Parse (body);
 		var text = (string) json["text"];
 		if (Regex.IsMatch (path, "^/session/[^/]+/element/[^/]+/value$") && text != null && text.StartsWith ("\\")) {
@@ -61,14 +63,13 @@ async Task Pass(HttpListenerContext context)
 		var response = await client.SendAsync (request);
 		context.Response.StatusCode = (int) response.StatusCode;
 		context.Response.ContentType = response.Content.Headers.ContentType?.ToString ();
-		await context.Response.OutputStream.WriteAsync (await response.Content.ReadAsByteArrayAsync ());
+		await context.Response.Body.WriteAsync (await response.Content.ReadAsByteArrayAsync ());
 	} catch (HttpRequestException) {
 		// Debian's chromedriver is not listening yet: Selenium asks /status again.
 		context.Response.StatusCode = 503;
 	}
-	context.Response.Close ();
 	if (path == "/shutdown")
-		End ();
+		app.Lifetime.StopApplication ();
 }
 
 IEnumerable<JsonObject> FindChromeOptions(JsonNode node)

@@ -8,8 +8,8 @@ using System;
 
 public class GooglePlay {
 
-	static string loginPage = "https://accounts.google.com/ServiceLogin";
-	static string baseURl = "https://play.google.com/apps/publish/v2/?dev_acc=YOUR_DEVELOPER_ACCOUNT_ID&pli=1";
+	static string loginPage = Environment.GetEnvironmentVariable ("PLAY_LOGIN_PAGE") ?? "https://accounts.google.com/ServiceLogin";
+	static string baseURl = Environment.GetEnvironmentVariable ("PLAY_CONSOLE_URL") ?? "https://play.google.com/apps/publish/v2/?dev_acc=YOUR_DEVELOPER_ACCOUNT_ID&pli=1";
 	static string apkPage = "#ApkPlace";
 	static string marketPage = "#MarketListingPlace";
 	static string pricingPage = "#PricingPlace";

@@ -68,6 +68,8 @@ public class GooglePlay {
 		Login (driver);
 		NavigateToExistingApp (driver, humanReadableName, appName);
 		PopulateStoreListing (driver, appName, humanReadableName, description);
+
+		driver.Quit ();
 	}
 
 	/// <summary>

@@ -37,10 +37,14 @@ public class ConsoleTests {
 		manifest.Write ("<manifest package=\"" + package + "\" />" + filler);
 	}
 
+	static string State()
+	{
+		return new HttpClient ().GetStringAsync (console + "/api/apps").Result;
+	}
+
 	static JsonElement? App(string package)
 	{
-		var state = JsonDocument.Parse (new HttpClient ().GetStringAsync (console + "/api/apps").Result);
-		return state.RootElement.GetProperty ("apps").TryGetProperty (package, out var app) ? app : null;
+		return JsonDocument.Parse (State ()).RootElement.GetProperty ("apps").TryGetProperty (package, out var app) ? app : null;
 	}
 
 	static long Size(string file)
@@ -97,5 +101,27 @@ public class ConsoleTests {
 		driver.Quit ();
 		GooglePlay.ResumeAfterUploadSucceeded ("com.example.delta", "Delta", "A resumed game");
 		AssertPublished ("com.example.delta", "Delta", "A resumed game");
+	}
+
+	[Fact]
+	public void UpdateUploadsANewApkAndTheListing()
+	{
+		WriteApk ("com.example.epsilon");
+		GooglePlay.Publish ("com.example.epsilon", "Epsilon", "Before the update");
+		WriteApk ("com.example.epsilon", "<!-- the second version -->");
+		GooglePlay.Update ("com.example.epsilon", "Epsilon", "After the update");
+		var app = App ("com.example.epsilon").Value;
+		Assert.Equal (2, app.GetProperty ("versions").GetInt32 ());
+		Assert.Equal (Size ("slots.apk"), app.GetProperty ("apk").GetProperty ("size").GetInt64 ());
+		Assert.Equal ("After the update", app.GetProperty ("description").GetString ());
+	}
+
+	[Fact]
+	public void UpdateOfAPackageTheAccountLacksStopsAtTheApkPage()
+	{
+		var before = State ();
+		var timeout = Assert.Throws<WebDriverTimeoutException> (() => GooglePlay.Update ("com.example.unknown", "Unknown", "Nothing"));
+		Assert.Contains ("WaitForXpathExists", timeout.StackTrace);
+		Assert.Equal (before, State ());
 	}
 }

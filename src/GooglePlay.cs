@@ -30,16 +30,21 @@ public class GooglePlay {
 		options.AddArgument("--start-maximized");
 		IWebDriver driver = new ChromeDriver(options);
 
-		Login (driver);
-		CreateApplication (driver, humanReadableName);
-		// alreadyOnPage is true because CreateApplication ends on the APK upload view of the new
-		// app, so UploadAPK must not navigate away from it.
-		UploadAPK (driver, appName, true);
-		PricingAndDistribution (driver, appName);
-		PopulateStoreListing (driver, appName, humanReadableName, description);
-		GoLive (driver, appName);
-	
-		driver.Quit ();
+		try
+		{
+			Login (driver);
+			CreateApplication (driver, humanReadableName);
+			// alreadyOnPage is true because CreateApplication ends on the APK upload view of the new
+			// app, so UploadAPK must not navigate away from it.
+			UploadAPK (driver, appName, true);
+			PricingAndDistribution (driver, appName);
+			PopulateStoreListing (driver, appName, humanReadableName, description);
+			GoLive (driver, appName);
+		}
+		finally
+		{
+			driver.Quit ();
+		}
 	}
 
 	/// <summary>
@@ -51,12 +56,17 @@ public class GooglePlay {
 		options.AddArgument("--start-maximized");
 		IWebDriver driver = new ChromeDriver(options);
 
-		Login (driver);
-		PricingAndDistribution (driver, appName);
-		PopulateStoreListing (driver, appName, humanReadableName, description);
-		GoLive (driver, appName);
-
-		driver.Quit ();
+		try
+		{
+			Login (driver);
+			PricingAndDistribution (driver, appName);
+			PopulateStoreListing (driver, appName, humanReadableName, description);
+			GoLive (driver, appName);
+		}
+		finally
+		{
+			driver.Quit ();
+		}
 	}
 
 	public static void Update(string appName, string humanReadableName, string description)
@@ -65,11 +75,16 @@ public class GooglePlay {
 		options.AddArgument("--start-maximized");
 		IWebDriver driver = new ChromeDriver(options);
 
-		Login (driver);
-		NavigateToExistingApp (driver, humanReadableName, appName);
-		PopulateStoreListing (driver, appName, humanReadableName, description);
-
-		driver.Quit ();
+		try
+		{
+			Login (driver);
+			NavigateToExistingApp (driver, humanReadableName, appName);
+			PopulateStoreListing (driver, appName, humanReadableName, description);
+		}
+		finally
+		{
+			driver.Quit ();
+		}
 	}
 
 	/// <summary>

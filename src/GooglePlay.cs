@@ -515,8 +515,8 @@ public class GooglePlay {
 		var publish2= driver.FindElement(By.XPath("//span[contains(text(),'Publish this app')]"));
 		publish2.Click ();
 		
-		// A publish that does not confirm within 20 seconds is only logged. The caller is not told
-		// and carries on to Quit.
+		// A publish that does not confirm within 20 seconds is logged, and the timeout goes on to
+		// the caller.
 		try
 		{
 			var w = new WebDriverWait(driver, TimeSpan.FromSeconds(20));
@@ -528,6 +528,7 @@ public class GooglePlay {
 		catch
 		{
 			Debug.Log ("publish failed");
+			throw;
 		}
 
 		Debug.Log ("done publishing");

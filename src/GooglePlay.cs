@@ -127,10 +127,10 @@ public class GooglePlay {
 		js.ExecuteScript (unhide);
 
 		WaitForXpathVisibleAndEnabled ("(//input[@type='file'])[1]", driver, 3);
-		var screenshot0 = driver.FindElement(By.XPath("(//input[@type='file'])[1]"));
+		var apkInput = driver.FindElement(By.XPath("(//input[@type='file'])[1]"));
 		// Application.dataPath uses forward slashes. They are turned into backslashes so that the
 		// file input gets a Windows-style absolute path.
-		screenshot0.SendKeys (Application.dataPath.Replace("/", "\\") + "\\AppStore\\slots.apk");
+		apkInput.SendKeys (Application.dataPath.Replace("/", "\\") + "\\AppStore\\slots.apk");
 
 		// The publish button only becomes enabled once the upload has been processed, which is why
 		// this waits up to 600 seconds. The second match is the one that gets clicked.
@@ -180,12 +180,12 @@ public class GooglePlay {
 		
 		// The first //div/div/input on the page is taken as the app title box. This depends on the
 		// dialog being the first such match in document order.
-		var appName = driver.FindElement(By.XPath("//div/div/input"));
-		appName.Clear ();
-		appName.SendKeys (humanReadableName);
+		var titleBox = driver.FindElement(By.XPath("//div/div/input"));
+		titleBox.Clear ();
+		titleBox.SendKeys (humanReadableName);
 
-		var explicitButton = driver.FindElement(By.XPath("(//button/div[contains(text(),'Upload APK')])"));
-		explicitButton.Click ();
+		var uploadApkButton = driver.FindElement(By.XPath("(//button/div[contains(text(),'Upload APK')])"));
+		uploadApkButton.Click ();
 
 		wait = new WebDriverWait(driver, TimeSpan.FromSeconds(10));
 		wait.Until<IWebElement>((d) =>
@@ -263,8 +263,8 @@ public class GooglePlay {
 		}
 		Debug.Log ("here");
 
-		var screenshot0 = driver.FindElement(By.XPath("(//input[@type='file'])[1]"));
-		screenshot0.SendKeys (Application.dataPath.Replace("/", "\\") + "\\AppStore\\slots.apk");
+		var apkInput = driver.FindElement(By.XPath("(//input[@type='file'])[1]"));
+		apkInput.SendKeys (Application.dataPath.Replace("/", "\\") + "\\AppStore\\slots.apk");
 		
 		//Also need to wait until this has uploaded or subsequent requests to modify the page will flake out
 		wait2 = new WebDriverWait(driver, TimeSpan.FromSeconds(600));

@@ -360,8 +360,8 @@ public class GooglePlay {
 		// The second script runs only after the first screenshot has been set, because setting a
 		// file can change which inputs are present.
 		js.ExecuteScript (unhide2);
-		var screenshot6 = driver.FindElement(By.XPath("(//input[@type='file'])[2]"));
-		screenshot6.SendKeys (Application.dataPath.Replace("/", "\\") + "\\AppStore\\shot2.png");
+		var screenshot1 = driver.FindElement(By.XPath("(//input[@type='file'])[2]"));
+		screenshot1.SendKeys (Application.dataPath.Replace("/", "\\") + "\\AppStore\\shot2.png");
 
 		try
 		{
@@ -573,8 +573,8 @@ public class GooglePlay {
 	/// </summary>
 	public static void WaitForXpathExists(string xpath, IWebDriver driver, int time)
 	{
-		WebDriverWait wait3 = new WebDriverWait(driver, TimeSpan.FromSeconds(time));
-		wait3.Until<IWebElement>((d) =>
+		WebDriverWait wait = new WebDriverWait(driver, TimeSpan.FromSeconds(time));
+		wait.Until<IWebElement>((d) =>
 			{
 				return driver.FindElement(By.XPath(xpath));
 			});
